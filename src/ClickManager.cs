@@ -122,16 +122,7 @@ public class ClickManager : MonoBehaviour {
                         {
                             unlockedSound.Play();
                             data.Unlocked = true;
-                            // Destroy takes effect at the end of the frame. So GetChild(2) and
-                            // GetChild(0) below still refer to the original children, and the
-                            // indices do not shift.
-                            Destroy(hit.collider.gameObject.transform.GetChild(1).transform.gameObject);
-                            Destroy(hit.collider.gameObject.transform.GetChild(2).transform.gameObject);
-                            RectTransform picture = hit.collider.gameObject.transform.GetChild(0).GetComponent<RectTransform>();
-                            picture.GetComponent<Image>().color = white;
-                            picture.anchoredPosition = new Vector2(0, 0);
-                            picture.sizeDelta = new Vector2(152, 105);
-                            hit.collider.gameObject.transform.GetChild(0).GetChild(0).GetComponent<RectTransform>().sizeDelta = new Vector2(180, 110);
+                            sunlocker.ShowUnlocked(hit.collider.transform, white);
                             GameObject particledef = Instantiate(unlockParticles, hit.collider.gameObject.transform.position, Quaternion.identity);
                             particledef.GetComponent<ParticleSystem>().Play();
                             // Vertical scrolling is locked for 1.5 seconds after an unlock.
