@@ -79,7 +79,7 @@ namespace UnityEngine
             sceneToLoad = -1;
             int first = objects.Count;
             scenes[activeScene]();
-            foreach (var o in objects.Skip(first).ToList()) Awake(o);
+            AwakeFrom(first);
         }
 
         /// <summary>Takes a prefab template out of the scene: it gets no updates, contacts or hits.</summary>
@@ -95,7 +95,9 @@ namespace UnityEngine
         internal static List<MonoBehaviour> Scripts() =>
             objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).Where(s => s.enabled).ToList();
 
-        internal static void Awake(GameObject o) => o.components.OfType<MonoBehaviour>().ToList().ForEach(s => Send(s, "Awake"));
+        /// <summary>Awake for the scripts of the objects made since the first'th, in creation order.</summary>
+        internal static void AwakeFrom(int first) =>
+            objects.Skip(first).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList().ForEach(s => Send(s, "Awake"));
 
         internal static void Send(MonoBehaviour s, string method, params object[] args)
         {
@@ -153,18 +155,13 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             GameObject source = original as GameObject ?? ((Component)(Object)original).gameObject;
+            int first = Engine.objects.Count;
             GameObject copy = Engine.Clone(source, null);
             copy.name = source.name + "(Clone)";
             copy.transform.position = position;
             copy.transform.rotation = rotation;
-            Awake(copy);
+            Engine.AwakeFrom(first);
             return original is GameObject ? (T)(Object)copy : (T)(Object)copy.GetComponent(original.GetType());
-        }
-
-        static void Awake(GameObject o)
-        {
-            Engine.Awake(o);
-            o.transform.children.ForEach(c => Awake(c.gameObject));
         }
 
         /// <summary>The components of type T on active scene objects.</summary>

@@ -94,8 +94,10 @@ public class GameTests
         Assert.Equal("Music off", Game.musicimg.sprite.name);
         Assert.Equal(1, PlayerPrefs.GetInt("SoundVolume"));
         Assert.False(AudioListener.pause);
+        AudioSource music = SoundManager.instance.music;
         Do("press MuteMusic", "press MuteSound", "scene 0");
-        Assert.True(SoundManager.instance.music.isPlaying);
+        Assert.Same(music, SoundManager.instance.music);
+        Assert.True(music.isPlaying);
         Assert.Equal("Music on", Game.musicimg.sprite.name);
         Assert.Equal("Sound off", Game.soundimg.sprite.name);
         Assert.True(AudioListener.pause);
