@@ -7,6 +7,7 @@ public class CameraFollow : MonoBehaviour {
     float shakeDuration;
     float shakeMagnitude = 0.05f;
     float dampingSpeed = 1f;
+    Vector3 shakeOffset;
     public Vector3 offset;
     public GameManager GM;
     private void Awake()
@@ -20,11 +21,14 @@ public class CameraFollow : MonoBehaviour {
 
     private void FixedUpdate()
     {
-        // Each physics step nudges the camera by up to 0.05 units in a random direction.
+        // Each physics step moves the camera up to 0.05 units from where it rests, in a random
+        // direction, and the last offset is undone when the shake ends.
         // TriggerShake's 0.3 seconds at damping 1 lasts 0.3 seconds of fixed steps.
         if(shakeDuration > 0)
         {
-            camTransform.localPosition += Random.insideUnitSphere * shakeMagnitude;
+            camTransform.localPosition -= shakeOffset;
+            shakeOffset = Random.insideUnitSphere * shakeMagnitude;
+            camTransform.localPosition += shakeOffset;
 
             // Inside FixedUpdate, Time.deltaTime returns the fixed timestep.
             shakeDuration -= Time.deltaTime * dampingSpeed;
@@ -32,6 +36,8 @@ public class CameraFollow : MonoBehaviour {
         else
         {
             shakeDuration = 0f;
+            camTransform.localPosition -= shakeOffset;
+            shakeOffset = Vector3.zero;
         }
     }
     void LateUpdate () 

@@ -337,7 +337,11 @@ public class GameManager : MonoBehaviour
             {
                 CreateRectangle(mouseWorldPosition);
             }
-            UpdateRectangle(mouseWorldPosition);
+            // A press that began on UI, or before this scene loaded, has no line to stretch.
+            if (selectedSprite != null)
+            {
+                UpdateRectangle(mouseWorldPosition);
+            }
         }
 
         if (Input.GetMouseButtonUp(0) && gameStart == true)

@@ -102,11 +102,12 @@ public class AdmobManager : MonoBehaviour
 
     public void DisplayInterstitial()
     {
-        // If the interstitial has not loaded, nothing is shown and no new request is made.
+        // An interstitial shows once, so the next one is requested as it shows. If it has not
+        // loaded, nothing is shown and no new request is made.
         if (interstitialAd.IsLoaded())
         {
             interstitialAd.Show();
-            
+            RequestInterstitial();
         }
         
        

@@ -1,6 +1,6 @@
 // Stand-in for the mobile ads service, which can't be had here: it reaches no network. A load
-// succeeds at once, Show prints a line naming the ad and its unit id, and a shown rewarded video
-// is closed by the viewer at once.
+// succeeds at once, Show prints a line naming the ad and its unit id, an interstitial shows only
+// once, and a shown rewarded video is closed by the viewer at once.
 using System;
 
 namespace GoogleMobileAds.Api
@@ -51,7 +51,11 @@ namespace GoogleMobileAds.Api
         public InterstitialAd(string adUnitId) => unitId = adUnitId;
         public void LoadAd(AdRequest request) => loaded = true;
         public bool IsLoaded() => loaded;
-        public void Show() => Console.WriteLine("Interstitial ad shown: " + unitId);
+        public void Show()
+        {
+            loaded = false;
+            Console.WriteLine("Interstitial ad shown: " + unitId);
+        }
     }
 
     public class RewardBasedVideoAd

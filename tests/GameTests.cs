@@ -74,6 +74,8 @@ public class GameTests
         Assert.Equal(1, Game.numberofLines);
         Do("down 540 1900", "up");
         Assert.Equal(1, Game.numberofLines);
+        // A finger held through a scene load has no line in the new scene.
+        Do("down 540 1900", "scene 0", "move 540 1800", "up");
     }
 
     [Fact]
@@ -131,8 +133,10 @@ public class GameTests
         Play();
         for (int i = 0; i < 100 && Falling; i++) Engine.Frame();
         Assert.False(Falling);
-        Do("wait 0.9");
+        Do("wait 0.1");
         Assert.NotEqual(0, Game.cam.transform.position.x);
+        Do("wait 0.8");
+        Assert.Equal(0, Game.cam.transform.position.x);
         Assert.False(PlayerController.instance.loseCanvas.activeSelf);
         Do("wait 0.2");
         Assert.True(PlayerController.instance.loseCanvas.activeSelf);
@@ -238,6 +242,15 @@ public class GameTests
         Do("scene 0");
         Assert.False(banner.shown);
         Assert.Single(UnityEngine.Object.FindObjectsOfType<AdmobManager>());
+    }
+
+    [Fact]
+    public void EachInterstitialCallShowsOne()
+    {
+        var output = new StringWriter();
+        Console.SetOut(output);
+        Do("press DisplayInterstitial", "press DisplayInterstitial");
+        Assert.Equal(2, output.ToString().Split("Interstitial ad shown").Length - 1);
     }
 
     [Fact]
