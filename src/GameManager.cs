@@ -24,11 +24,11 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// Tilted rows are rotated by +30 or -30 degrees, chosen at random.
     /// </summary>
-    int[] twoNumbers = { 30, -30 };
+    int[] tiltAngles = { 30, -30 };
     public Camera cam;
     public int numberofLines = 5;
     public GameObject winPrefab;
-    private GameObject op;
+    private GameObject lastObstacle;
     public Transform spriteLine;
 
     Vector2 startPosition;
@@ -89,8 +89,8 @@ public class GameManager : MonoBehaviour
         nextleveltxt.text = nextlevel.ToString();
         // Sets the view to 3 world units wide on any screen. For example, 1080x1920 gives 5.333/2
         // = 2.667 half-height, and 2 × 2.667 × 1080/1920 = 3.
-        float aspectRatio = Screen.height * 3 / (float)Screen.width;
-        cam.orthographicSize = aspectRatio/2;
+        float viewHeight = Screen.height * 3 / (float)Screen.width;
+        cam.orthographicSize = viewHeight/2;
 
         if (!PlayerPrefs.HasKey("SoundVolume"))
         {
@@ -140,11 +140,7 @@ public class GameManager : MonoBehaviour
             }
             if (i > 5 && i <= 10)
             {
-                int randomz = Random.Range(0, 2);
-
-                int zz = twoNumbers[randomz];
-
-                Instantiate(squares, new Vector2(0, i * heighOffset), Quaternion.Euler(0, 0, zz));
+                Instantiate(squares, new Vector2(0, i * heighOffset), Quaternion.Euler(0, 0, tiltAngles[Random.Range(0, 2)]));
                 Instantiate(obstaclePrefabs[Random.Range(0, obstaclePrefabs.Count)], new Vector2(0, i * heighOffset - 1f), Quaternion.identity);
 
                 if (Random.value <= 0.3)
@@ -165,11 +161,8 @@ public class GameManager : MonoBehaviour
 
             if (i > 15)
             {
-                int randomz = Random.Range(0, 2);
-
-                int zz = twoNumbers[randomz];
-                Instantiate(shakers, new Vector2(0, i * heighOffset), Quaternion.Euler(0, 0, zz));
-                op = Instantiate(obstaclePrefabs[Random.Range(0, obstaclePrefabs.Count)], new Vector2(0, i * heighOffset - 1.05f), Quaternion.identity);
+                Instantiate(shakers, new Vector2(0, i * heighOffset), Quaternion.Euler(0, 0, tiltAngles[Random.Range(0, 2)]));
+                lastObstacle = Instantiate(obstaclePrefabs[Random.Range(0, obstaclePrefabs.Count)], new Vector2(0, i * heighOffset - 1.05f), Quaternion.identity);
 
 
                 
@@ -178,14 +171,14 @@ public class GameManager : MonoBehaviour
                     Instantiate(star, new Vector2(Random.Range(-1f, 1f), i * heighOffset - 2.5f), Quaternion.identity);
                 }
             }
-            // Only rows above 15 assign op, so spawnNumber must be at least 17. The last obstacle
-            // gets the "Neutral" tag and layer 9, and the win object goes one row lower, at y =
-            // -100.
+            // Only rows above 15 assign lastObstacle, so spawnNumber must be at least 17. The last
+            // obstacle gets the "Neutral" tag and layer 9, and the win object goes one row lower, at
+            // y = -100.
             if (i == spawnNumber - 1)
             {
 
-               op.transform.tag = "Neutral";
-                op.gameObject.layer = 9;
+                lastObstacle.tag = "Neutral";
+                lastObstacle.layer = 9;
 
                 winIns = Instantiate(winPrefab, new Vector2(0, i * heighOffset + heighOffset), Quaternion.identity);
             }
@@ -219,8 +212,8 @@ public class GameManager : MonoBehaviour
         rect.sizeDelta = new Vector2(0, Screen.height / 2);
         rect2.sizeDelta = new Vector2(0, Screen.height / 2);
 
-        emotepos = EmoteRect.GetComponent<RectTransform>().anchoredPosition.y;
-        dashpos = DashRect.GetComponent<RectTransform>().anchoredPosition.y;
+        emotepos = EmoteRect.anchoredPosition.y;
+        dashpos = DashRect.anchoredPosition.y;
 
         screenSize.x = Vector2.Distance(cam.ScreenToWorldPoint(new Vector2(0, 0)), cam.ScreenToWorldPoint(new Vector2(Screen.width, 0))) * 0.5f;
         screenSize.y = Vector2.Distance(cam.ScreenToWorldPoint(new Vector2(0, 0)), cam.ScreenToWorldPoint(new Vector2(0, Screen.height))) * 0.5f;
@@ -252,11 +245,10 @@ public class GameManager : MonoBehaviour
             rect2.sizeDelta = Vector2.Lerp(Vector2.zero, new Vector2(0, Screen.height / 2), time);
 
             // Lerping from the current position toward the stored one eases the motion.
-            EmoteRect.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(new Vector2(0, EmoteRect.GetComponent<RectTransform>().anchoredPosition.y), new Vector2(0, emotepos), time);
-            DashRect.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(new Vector2(0, DashRect.GetComponent<RectTransform>().anchoredPosition.y), new Vector2(0, dashpos), time);
+            EmoteRect.anchoredPosition = Vector2.Lerp(new Vector2(0, EmoteRect.anchoredPosition.y), new Vector2(0, emotepos), time);
+            DashRect.anchoredPosition = Vector2.Lerp(new Vector2(0, DashRect.anchoredPosition.y), new Vector2(0, dashpos), time);
             if (time > 1f)
             {
-                time = 1;
                 startFade = false;
                 // All three fades share the time counter, so it is reset before another fade
                 // starts.
@@ -271,12 +263,11 @@ public class GameManager : MonoBehaviour
             rect.sizeDelta = Vector2.Lerp(Vector2.zero, new Vector2(0, Screen.height / 2), time);
             rect2.sizeDelta = Vector2.Lerp(Vector2.zero, new Vector2(0, Screen.height / 2), time);
 
-            EmoteRect.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(new Vector2(0, EmoteRect.GetComponent<RectTransform>().anchoredPosition.y), new Vector2(0, emotepos), time);
-            DashRect.GetComponent<RectTransform>().anchoredPosition = Vector2.Lerp(new Vector2(0, DashRect.GetComponent<RectTransform>().anchoredPosition.y), new Vector2(0, dashpos), time);
+            EmoteRect.anchoredPosition = Vector2.Lerp(new Vector2(0, EmoteRect.anchoredPosition.y), new Vector2(0, emotepos), time);
+            DashRect.anchoredPosition = Vector2.Lerp(new Vector2(0, DashRect.anchoredPosition.y), new Vector2(0, dashpos), time);
             
             if (time > 1f)
             {
-                time = 1;
                 startFadeToSkins = false;
                 time = 0;
                 // Loads the scene that follows this one in the build order.
@@ -292,12 +283,11 @@ public class GameManager : MonoBehaviour
             rect2.sizeDelta = Vector2.Lerp(new Vector2(0, Screen.height / 2), Vector2.zero, time);
 
             // Target y is 1.5 plus or minus (half the view height + 0.425).
-            EmoteRect.transform.position = Vector2.Lerp(new Vector2(0, EmoteRect.transform.position.y), new Vector2(0, 1.5f + screenSize.y + 0.425f), time);
-            DashRect.transform.position = Vector2.Lerp(new Vector2(0, DashRect.transform.position.y), new Vector2(0, 1.5f - screenSize.y - 0.425f), time);
+            EmoteRect.position = Vector2.Lerp(new Vector2(0, EmoteRect.position.y), new Vector2(0, 1.5f + screenSize.y + 0.425f), time);
+            DashRect.position = Vector2.Lerp(new Vector2(0, DashRect.position.y), new Vector2(0, 1.5f - screenSize.y - 0.425f), time);
 
             if (time > 1f)
             {
-                time = 1;
                 fadeOut = false;
                 time = 0;
                 canStartNow = true;
@@ -308,10 +298,7 @@ public class GameManager : MonoBehaviour
         {
             // This reduces to y / mapLength. For example, a player at y -49.5 with mapLength -99
             // gives 50.
-            float perecentageLeft = Mathf.Round((1 - ((mapLength - player.transform.position.y) / mapLength)) * 100);
-            
-            
-            slider.value = perecentageLeft;
+            slider.value = Mathf.Round((1 - ((mapLength - player.transform.position.y) / mapLength)) * 100);
         }
 
         Vector3 mousePosition = Input.mousePosition;
@@ -371,16 +358,16 @@ public class GameManager : MonoBehaviour
 
         Vector2 center = startPosition + size * 0.5f;
 
-        Vector3 currentRectSize = selectedSprite.transform.localScale;
+        Vector3 currentRectSize = selectedSprite.localScale;
 
         currentRectSize.x = size.magnitude;
 
-        selectedSprite.transform.position = center;
+        selectedSprite.position = center;
 
-        selectedSprite.transform.localScale = currentRectSize;
+        selectedSprite.localScale = currentRectSize;
 
         // Setting right turns the sprite's x axis along the drag.
-        selectedSprite.transform.right = size.normalized;
+        selectedSprite.right = size.normalized;
     }
 
     public void RestartScene()
