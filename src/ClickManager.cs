@@ -72,7 +72,7 @@ public class ClickManager : MonoBehaviour {
                 {
                     Vector2 rayPos = cam.ScreenToWorldPoint(touch.position);
                     // A raycast with zero direction only hits colliders that contain the point.
-                    RaycastHit2D hit = Physics2D.Raycast(new Vector2(rayPos.x, rayPos.y), Vector2.zero);
+                    RaycastHit2D hit = Physics2D.Raycast(rayPos, Vector2.zero);
 
                    
 
@@ -123,8 +123,8 @@ public class ClickManager : MonoBehaviour {
                             unlockedSound.Play();
                             data.Unlocked = true;
                             sunlocker.ShowUnlocked(hit.collider.transform, white);
-                            GameObject particledef = Instantiate(unlockParticles, hit.collider.gameObject.transform.position, Quaternion.identity);
-                            particledef.GetComponent<ParticleSystem>().Play();
+                            GameObject particles = Instantiate(unlockParticles, hit.collider.transform.position, Quaternion.identity);
+                            particles.GetComponent<ParticleSystem>().Play();
                             // Vertical scrolling is locked for 1.5 seconds after an unlock.
                             StartCoroutine(DisableScroll());
                             PlayerPrefs.SetInt("Skins", PlayerPrefs.GetInt("Skins") + 1);
